@@ -1,0 +1,8 @@
+namespace DotnetSpider.Core.HttpHelpers
+{
+    public enum AType
+    {
+        Text,
+        Img
+    }
+}

@@ -1,0 +1,9 @@
+namespace DotnetSpider.Core.HttpHelpers
+{
+    public enum PostDataType
+    {
+        String,
+        Byte,
+        FilePath
+    }
+}

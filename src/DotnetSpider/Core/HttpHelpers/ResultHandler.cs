@@ -1,0 +1,4 @@
+namespace DotnetSpider.Core.HttpHelpers
+{
+    public delegate void ResultHandler(HttpResult item);
+}

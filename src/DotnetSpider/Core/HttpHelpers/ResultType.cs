@@ -1,0 +1,9 @@
+namespace DotnetSpider.Core.HttpHelpers
+{
+    public enum ResultType
+    {
+        String,
+        Byte,
+        So
+    }
+}
