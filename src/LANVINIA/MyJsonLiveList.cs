@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using DotnetSpider;
 using DotnetSpider.Core.HttpHelpers;
 using Newtonsoft.Json;
 

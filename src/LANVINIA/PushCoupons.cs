@@ -549,6 +549,7 @@ namespace LANVINIA
 
                 gl.CouponNotice = gl.CouponType + "-" + haveCoupon;
 
+                {
                 var itdata = gl.BAC;
                 itdata.zb_id = CookieManager.Instance.CurrUser.LiveUserUid;
                 itdata.num_iid = gl.itemId;
@@ -584,6 +585,7 @@ namespace LANVINIA
                 };
 
                 Emergency.AddData(_s);
+                }
             }
             catch (Exception ex)
             {

@@ -205,6 +205,7 @@ namespace LANVINIA.ElteniaLink
                 if (!PrestoreItemsCache2200.Instance.PrestoreItemsKeys.TryGetValue(Convert.ToUInt64(v.liveId), out PrestoreItemsList))
                 {
                     PrestoreItemsList = new List<PrestoreItems2200>();
+                    PrestoreItemsCache2200.Instance.PrestoreItemsKeys[Convert.ToUInt64(v.liveId)] = PrestoreItemsList;
                 }
 
                 if (PrestoreItemsList.Count == 0 && vv.Count != 0)
