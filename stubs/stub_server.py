@@ -155,6 +155,8 @@ class Handler(BaseHTTPRequestHandler):
             return answer({}, "FAIL_SYS_ILLEGAL_ACCESS::非法请求")
         data = json.loads(q.get("data") or "{}")
         if api == "mtop.taobao.maserati.xplan.render" and user and data.get("accountId") == user["uid"]:
+            if user.get("xplan") is False:           # an answer without the profile: the caller falls back to livedetail
+                return answer({}, "SUCCESS::调用成功")
             return answer({"name": user["nick"], "joinCount": user["joinCount"], "fans": user["fans"], "picUrl": user["pic"]}, "SUCCESS::调用成功")
         if api == "mtop.mediaplatform.live.livedetail" and user and data.get("creatorId") == user["uid"]:
             return answer({"accountName": user["nick"], "viewCount": str(user["joinCount"]), "fansNum": user["fans"], "headImg": user["pic"]}, "SUCCESS::调用成功")

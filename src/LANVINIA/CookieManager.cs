@@ -171,13 +171,14 @@ namespace LANVINIA {
                 }
             }
 
-            Get_m_h5_tk();
+            _m_h5_Key = Get_m_h5_tk();
+            get_t = HttpHelper.Get13longtime;
 
             data = $"%7B%22creatorId%22%3A%22{CurrUser.LiveUserUid}%22%7D";
             applydata = System.Web.HttpUtility.UrlDecode(data, System.Text.Encoding.GetEncoding("UTF-8"));
-            goingsign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, HttpHelper.Get13longtime, appkey, applydata));
+            goingsign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
 
-            httpItem.URL = "http://h5api.m.taobao.com/h5/mtop.mediaplatform.live.livedetail/2.0/?jsv=2.4.0&appKey=" + appkey + "&t=" + HttpHelper.Get13longtime + 
+            httpItem.URL = "http://h5api.m.taobao.com/h5/mtop.mediaplatform.live.livedetail/2.0/?jsv=2.4.0&appKey=" + appkey + "&t=" + get_t + 
                 "&sign=" + goingsign + "&AntiCreep=true&api=mtop.mediaplatform.live.livedetail&v=2.0&type=jsonp&dataType=jsonp&timeout=20000&callback=mtopjsonp3&data=" + data;
 
             httpItem.Cookie = HttpHelper.CookieCollectionToStrCookie();

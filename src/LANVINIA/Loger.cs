@@ -10,8 +10,6 @@ namespace LANVINIA
     {
         public static Loger Instance { get; } = new Loger();
 
-        public string FilePath { get; set; } = "Loger.log";
-
         public void Warn(string str, object msg = null) => Write("WARN", str, msg);
         public void Info(string str, object msg = null) => Write("INFO", str, msg);
         public void Debug(string str, object msg = null) => Write("DEBUG", str, msg);
@@ -21,7 +19,7 @@ namespace LANVINIA
         {
             lock (this)
             {
-                File.AppendAllText(FilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {level} {str} {msg}{Environment.NewLine}");
+                File.AppendAllText("Loger.log", $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {level} {str} {msg}{Environment.NewLine}");
             }
         }
     }

@@ -132,7 +132,7 @@ namespace LANVINIA.Tests
             Assert.Equal(0, new CSend().GetListAllPushItems(new SendGetAllPushItems { liveId = "300109" }));
             Assert.Equal("6100002", Assert.Single(PrestoreItemsCache2200.Instance.PrestoreItemsKeys[300109]).itemid);
             Emergency.AddData(new SendAllPushItems { func_Name = "NoSuchMethod" });
-            Assert.Contains("NoSuchMethod", System.IO.File.ReadAllText(Loger.Instance.FilePath));
+            Assert.Contains("NoSuchMethod", System.IO.File.ReadAllText("Loger.log"));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace LANVINIA.Tests
     public class SiteTests
     {
         [Fact]
-        public void ProfileFillsCurrentUserAndChildReturnsEarly()
+        public void ProfileFillsCurrentUserFromEitherApiAndChildReturnsEarly()
         {
             bool isChild = true;
             Assert.True(CookieManager.Instance.GetLiveUserInfomation(ref isChild));
@@ -20,6 +20,9 @@ namespace LANVINIA.Tests
             Assert.Equal("https://img.taobao.com/avatar/anchor.png", user.LiveUserPic);
             try
             {
+                StandIn.Login("studio");
+                Assert.True(CookieManager.Instance.GetLiveUserInfomation(ref isChild));
+                Assert.Equal(("演播室", "42", "77"), (CookieManager.Instance.CurrUser.LiveUserName, CookieManager.Instance.CurrUser.LiveJoinCount, CookieManager.Instance.CurrUser.LiveFans));
                 StandIn.Login("anchor:helper");
                 Assert.True(CookieManager.Instance.GetLiveUserInfomation(ref isChild));
                 Assert.True(isChild);

@@ -40,7 +40,7 @@ namespace LANVINIA.ElteniaLink
                 Postdata = JsonConvert.SerializeObject(pack)
             };
             var result = HttpHelper.GetHtml(item);
-            if (string.IsNullOrEmpty(result.Html)) return default(TRecv);
+            if (result.StatusCodeNum == 0 || string.IsNullOrEmpty(result.Html)) return default(TRecv);
             return JsonConvert.DeserializeObject<TRecv>(result.Html);
         }
     }

@@ -37,8 +37,10 @@ namespace DotnetSpider.Core.HttpHelpers
             {
                 response = (HttpWebResponse)request.GetResponse();
             }
-            catch (WebException ex) when (ex.Response != null)
+            catch (WebException ex)
             {
+                // 没有回复时 Html 是错误信息, StatusCodeNum 为 0
+                if (ex.Response == null) return new HttpResult { Html = ex.Message };
                 response = (HttpWebResponse)ex.Response;
             }
 
