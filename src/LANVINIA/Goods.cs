@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using LANVINIA.ElteniaLink;
-using Newtonsoft.Json;
 
 namespace LANVINIA
 {
@@ -30,7 +29,6 @@ namespace LANVINIA
     public class GoodsList2200 : Goods
     {
         public List<Goods> goodsList { get; set; }
-        [JsonIgnore]
         public Image Pic { get; set; }
         public string CouponType { get; set; }
         public string CouponPrice { get; set; }
