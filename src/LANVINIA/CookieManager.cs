@@ -178,7 +178,7 @@ namespace LANVINIA {
             applydata = System.Web.HttpUtility.UrlDecode(data, System.Text.Encoding.GetEncoding("UTF-8"));
             goingsign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
 
-            httpItem.URL = "http://h5api.m.taobao.com/h5/mtop.mediaplatform.live.livedetail/2.0/?jsv=2.4.0&appKey=" + appkey + "&t=" + get_t + 
+            httpItem.URL = "https://h5api.m.taobao.com/h5/mtop.mediaplatform.live.livedetail/2.0/?jsv=2.4.0&appKey=" + appkey + "&t=" + get_t + 
                 "&sign=" + goingsign + "&AntiCreep=true&api=mtop.mediaplatform.live.livedetail&v=2.0&type=jsonp&dataType=jsonp&timeout=20000&callback=mtopjsonp3&data=" + data;
 
             httpItem.Cookie = HttpHelper.CookieCollectionToStrCookie();
@@ -191,6 +191,7 @@ namespace LANVINIA {
                 if (hr.Html.IndexOf("SUCCESS::调用成功") == -1) {
                     MessageBox.Show("获得主播信息失败.");
                     Application.Exit();
+                    return false;
                 }
             }
 

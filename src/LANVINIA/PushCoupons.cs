@@ -190,7 +190,7 @@ namespace LANVINIA
             string sign = LANVINIA.Safe.MD5.GetMD5Hash(m_h5_tk + "&" + datetime + "&" + "YOUR_APP_KEY" + "&" + HttpUtility.UrlDecode(data, Encoding.GetEncoding("UTF-8")));
             httpItem.Referer = "https://market.m.taobao.com/apps/aliyx/coupon/detail.html?wh_weex=true&activity_id=" + activity_id + "&seller_id =" + seller_id;
 
-            httpItem.URL = @"http://acs.m.taobao.com/h5/mtop.taobao.couponmtopreadservice.findshopbonusactivitys/3.0/?jsv=2.3.22&appKey=YOUR_APP_KEY&t=" + datetime + "&sign=" + sign + "&api=mtop.taobao.couponMtopReadService.findShopBonusActivitys&v=3.0&AntiCreep=true&AntiFlood=true&ecode=1&H5Request=true&type=jsonp&dataType=jsonp&callback=mtopjsonp2&data=" + data;
+            httpItem.URL = @"https://acs.m.taobao.com/h5/mtop.taobao.couponmtopreadservice.findshopbonusactivitys/3.0/?jsv=2.3.22&appKey=YOUR_APP_KEY&t=" + datetime + "&sign=" + sign + "&api=mtop.taobao.couponMtopReadService.findShopBonusActivitys&v=3.0&AntiCreep=true&AntiFlood=true&ecode=1&H5Request=true&type=jsonp&dataType=jsonp&callback=mtopjsonp2&data=" + data;
             httpItem.Cookie = HttpHelper.CookieCollectionToStrCookie();
 
             httpResult = HttpHelper.GetHtml(httpItem);

@@ -205,7 +205,7 @@ namespace LANVINIA
 
                 // The material name from the add step is needed here, so this must run after the
                 // add reply is read.
-                Ht.Postdata = "_input_charset=utf-8&_tb_token_=" + _tb_token_ + "&draft=%257B%2522parentId%2522%253A%2522" + liveID + "%2522%252C%2522feedId%2522%253A%2522%2522%252C%2522feedType%2522%253A%2522706%2522%252C%2522interactiveName%2522%253A%2522" + nspjr.content.material.name +
+                Ht.Postdata = "_input_charset=utf-8&_tb_token_=" + _tb_token_ + "&draft=%257B%2522parentId%2522%253A%2522" + liveID + "%2522%252C%2522feedId%2522%253A%2522%2522%252C%2522feedType%2522%253A%2522706%2522%252C%2522interactiveName%2522%253A%2522" + HttpUtility.UrlEncode(HttpUtility.UrlEncode(nspjr.content.material.name, Encoding.UTF8), Encoding.UTF8) +
                     "%2522%252C%2522title%2522%253A%2522" + ONBNAME + "%2522%252C%2522name%2522%253A%2522%25E5%2585%25B3%25E6%25B3%25A8%25E5%25B0%258F%25E5%258D%25A1%2522%257D&conditions=null";
                 Ht.URL = "https://liveplatform.taobao.com/live/action.do?api=publish_content_feed";
                 Rt = HttpHelper.GetHtml(Ht);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using DotnetSpider.Core.HttpHelpers;
@@ -116,8 +117,20 @@ namespace LANVINIA.Tests
                     HttpHelper.GetHtml(new HttpItem { URL = "http://pay.payassist.example/stub/paid?who=anchor" });
                     for (int i = 0; i < 150 && results.Count < 2; i++) Thread.Sleep(100);
                     CSend.WeiXinSend(new SendWeixinName { name = "nobody" }, box);
+                    // no reply from the pay server
+                    var proxy = WebRequest.DefaultWebProxy;
+                    WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 1);
+                    try
+                    {
+                        CSend.WeiXinSend(new SendWeixinUid { uid = "2200001" }, box);
+                        CSend.WeiXinSend(new SendWeixinName { name = "anchor" }, box);
+                    }
+                    finally
+                    {
+                        WebRequest.DefaultWebProxy = proxy;
+                    }
                 }
-                Assert.Equal(new List<ERecvWeixinOK> { ERecvWeixinOK._1, ERecvWeixinOK._1, ERecvWeixinOK._7 }, results);
+                Assert.Equal(new List<ERecvWeixinOK> { ERecvWeixinOK._1, ERecvWeixinOK._1, ERecvWeixinOK._7, ERecvWeixinOK._7, ERecvWeixinOK._7 }, results);
             }
             finally
             {

@@ -63,6 +63,7 @@ namespace LANVINIA.Tests
         public void Md5OfStringAndFile()
         {
             Assert.Equal("5eb63bbbe01eeed093cb22bb8f5acdc3", Safe.MD5.GetMD5Hash("hello world"));
+            Assert.Equal("7bbe8e2fc717dcd127692b7ae1f1f76b", Safe.MD5.GetMD5Hash("直播"));
             var file = Path.GetTempFileName();
             File.WriteAllText(file, "hello world");
             Assert.Equal("5eb63bbbe01eeed093cb22bb8f5acdc3", Safe.MD5.GetMD5HashFromFile(file));

@@ -427,7 +427,7 @@ namespace LANVINIA.ElteniaLink
                 var eltenia_pack = new eltenia_pack<SendWeixinUid>();
                 eltenia_pack.create_pack(v);
                 var vv = eltenia_manager.Send<SendWeixinUid, RecvWeixin>(purl, eltenia_pack);
-                if (vv.code == 1)
+                if (vv != null && vv.code == 1)
                 {
                     DotnetSpider.Core.HttpHelpers.HttpItem item = new DotnetSpider.Core.HttpHelpers.HttpItem()
                     {
@@ -447,7 +447,7 @@ namespace LANVINIA.ElteniaLink
                             Thread th = new Thread(new ThreadStart(() => {
 
                                 bool ok = false;
-                                while (!ok)
+                                while (!ok && !pictureBox1.IsDisposed)
                                 {
 
                                     var param = new SendWeixinOKUid() {out_trade_no = vv.out_trade_no, uid = v.uid };
@@ -630,7 +630,7 @@ namespace LANVINIA.ElteniaLink
                 var eltenia_pack = new eltenia_pack<SendWeixinName>();
                 eltenia_pack.create_pack(v);
                 var vv = eltenia_manager.Send<SendWeixinName, RecvWeixin>(purl, eltenia_pack);
-                if (vv.code == 1)
+                if (vv != null && vv.code == 1)
                 {
                     DotnetSpider.Core.HttpHelpers.HttpItem item = new DotnetSpider.Core.HttpHelpers.HttpItem()
                     {
@@ -650,7 +650,7 @@ namespace LANVINIA.ElteniaLink
                             Thread th = new Thread(new ThreadStart(() => {
 
                                 bool ok = false;
-                                while (!ok)
+                                while (!ok && !pictureBox1.IsDisposed)
                                 {
 
                                     var param = new SendWeixinOKName() { out_trade_no = vv.out_trade_no, name = v.name };

@@ -31,7 +31,7 @@ namespace LANVINIA.Safe
             byte[] tmpByte = null;
             try
             {
-                tmpByte = System.Text.ASCIIEncoding.ASCII.GetBytes(stringdata);
+                tmpByte = System.Text.Encoding.UTF8.GetBytes(stringdata);
                 return GetMD5Hash(tmpByte);
             }
             catch

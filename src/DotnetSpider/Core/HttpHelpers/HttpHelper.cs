@@ -24,17 +24,16 @@ namespace DotnetSpider.Core.HttpHelpers
             request.AllowAutoRedirect = false;
             request.Referer = item.Referer;
             if (!string.IsNullOrEmpty(item.Cookie)) request.Headers[HttpRequestHeader.Cookie] = item.Cookie;
-            if (request.Method == "POST")
-            {
-                request.ContentType = item.ContentType ?? "application/x-www-form-urlencoded";
-                byte[] body = Encoding.UTF8.GetBytes(item.Postdata ?? "");
-                request.ContentLength = body.Length;
-                using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
-            }
-
             HttpWebResponse response;
             try
             {
+                if (request.Method == "POST")
+                {
+                    request.ContentType = item.ContentType ?? "application/x-www-form-urlencoded";
+                    byte[] body = Encoding.UTF8.GetBytes(item.Postdata ?? "");
+                    request.ContentLength = body.Length;
+                    using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
+                }
                 response = (HttpWebResponse)request.GetResponse();
             }
             catch (WebException ex)
