@@ -115,7 +115,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/zb_data";
                 var eltenia_pack = new eltenia_pack<SendPushCoupons>();
                 eltenia_pack.create_pack(v);
@@ -139,7 +138,6 @@ namespace LANVINIA.ElteniaLink
             list.Add(v);
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/i_coupons";
 
                 var eltenia_pack = new eltenia_pack<List<SendAllCoupons>>();
@@ -166,8 +164,6 @@ namespace LANVINIA.ElteniaLink
             list.Add(v1);
             try
             {
-
-                string listdata = JsonConvert.SerializeObject(list);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/import_data";
                 var eltenia_pack = new eltenia_pack<List<SendAllPushItems>>();
                 eltenia_pack.create_pack(list);
@@ -192,7 +188,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listData = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/get_shelves_goods";
                 var eltenia_pack = new eltenia_pack<SendGetAllPushItems>();
                 eltenia_pack.create_pack(v);
@@ -275,7 +270,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listData = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/delete_import";
                 var eltenia_pack = new eltenia_pack<SendDelAllPushItems>();
                 eltenia_pack.create_pack(v);
@@ -300,8 +294,6 @@ namespace LANVINIA.ElteniaLink
             list.Add(v1);
             try
             {
-
-                string listdata = JsonConvert.SerializeObject(list);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/shelves_goods";
                 var eltenia_pack = new eltenia_pack<List<SendPushItemsInfo>>();
                 eltenia_pack.create_pack(list);
@@ -325,7 +317,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/get_live_data";
                 var eltenia_pack = new eltenia_pack<SendGetAllItemsInfo>();
                 eltenia_pack.create_pack(v);
@@ -342,14 +333,14 @@ namespace LANVINIA.ElteniaLink
 
                 foreach (var item in vv)
                 {
-                    foreach (var VARIABLE in goodsListInfo)
+                    foreach (var goods in goodsListInfo)
                     {
-                        if (VARIABLE.itemId == item.num_iid && VARIABLE.CouponCheck)
+                        if (goods.itemId == item.num_iid && goods.CouponCheck)
                         {
-                            VARIABLE.notice = item.gonggao;
-                            VARIABLE.CouponInfoLink = item.coupons_url;
-                            VARIABLE.CouponCheck = item.goodsIndex == "0" ? false : true;
-                            VARIABLE.NoticeType = Convert.ToInt32(item.NoticeType);
+                            goods.notice = item.gonggao;
+                            goods.CouponInfoLink = item.coupons_url;
+                            goods.CouponCheck = item.goodsIndex != "0";
+                            goods.NoticeType = Convert.ToInt32(item.NoticeType);
                         }
                     }
 
@@ -569,7 +560,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/add_child_account";
                 var eltenia_pack = new eltenia_pack<SendAddChild>();
                 eltenia_pack.create_pack(v);
@@ -587,7 +577,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/delete_child_account";
                 var eltenia_pack = new eltenia_pack<SendAddChild>();
                 eltenia_pack.create_pack(v);
@@ -605,7 +594,6 @@ namespace LANVINIA.ElteniaLink
         {
             try
             {
-                string listdata = JsonConvert.SerializeObject(v);
                 var purl = "http://zbzs.shopassist.example/home/Newapi/get_child_account";
                 var eltenia_pack = new eltenia_pack<SendReadAddChildList>();
                 eltenia_pack.create_pack(v);
