@@ -69,13 +69,13 @@ namespace LANVINIA {
 
             CurrUser.LiveUserUid = HttpHelper.GetCookieValueFromKey("unb");
 
-            string cqsf = HttpHelper.GetCookieValueFromKey("sn");
-            if (!string.IsNullOrEmpty(cqsf)) {
-                string risz = System.Web.HttpUtility.UrlDecode(cqsf);
-                if (risz.IndexOf(":") >= 0) {
+            string sn = HttpHelper.GetCookieValueFromKey("sn");
+            if (!string.IsNullOrEmpty(sn)) {
+                string snName = System.Web.HttpUtility.UrlDecode(sn);
+                if (snName.IndexOf(":") >= 0) {
                     isChild = true;
 
-                    CurrUser.LiveUserName = risz;
+                    CurrUser.LiveUserName = snName;
                     return true;
                 }
             }
@@ -87,8 +87,7 @@ namespace LANVINIA {
                 return false;
             }
 
-            string _m_h5_Key;
-            _m_h5_Key = Get_m_h5_tk();
+            string _m_h5_Key = Get_m_h5_tk();
             if (_m_h5_Key == null) {
                 Loger.Instance.Error("无法获得_m_h5_tk", string.Empty);
                 if (MessageBox.Show("无法获得_m_h5_tk,请联系客服.") == DialogResult.OK) system(@"start tencent://Message/?uin=10001000");
@@ -105,10 +104,10 @@ namespace LANVINIA {
             string data = $"%7B%22accountId%22%3A%22{CurrUser.LiveUserUid}%22%2C%22siteId%22%3A41%2C%22pageId%22%3A%226273%22%2C%22fansId%22%3A%22{CurrUser.LiveUserUid}%22%2C%22status%22%3A0%2C%22currentPage%22%3A1%2C%22currentModuleIds%22%3A%22%22%2C%22contentId%22%3A%22%22%7D";
 
             string applydata = System.Web.HttpUtility.UrlDecode(data, System.Text.Encoding.GetEncoding("UTF-8"));
-            string goingsign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
+            string sign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
 
             httpItem.URL = "https://h5api.m.taobao.com/h5/mtop.taobao.maserati.xplan.render/1.0/?jsv=2.4.2&appKey=" + appkey + "&t=" + get_t +
-                "&sign=" + goingsign + "&api=mtop.taobao.maserati.xplan.render&v=1.0&type=originaljsonp&dataType=originaljsonp&timeout=20000&callback=mtopjsonp1&data=" + data;
+                "&sign=" + sign + "&api=mtop.taobao.maserati.xplan.render&v=1.0&type=originaljsonp&dataType=originaljsonp&timeout=20000&callback=mtopjsonp1&data=" + data;
 
             httpItem.Cookie = HttpHelper.CookieCollectionToStrCookie();
             HttpResult hr = HttpHelper.GetHtml(httpItem);
@@ -136,7 +135,7 @@ namespace LANVINIA {
                         Cookie = HttpHelper.CookieCollectionToStrCookie(),
                         URL = "https://i.taobao.com/my_taobao.htm"
                     };
-                    var hr2 = HttpHelper.GetHtml(httpItem);
+                    HttpHelper.GetHtml(httpItem);
 
                     try {
                         CurrUser.LiveUserName = GetJsonValue("得到主播名称", hr.Html, @"""name"":", null, true);
@@ -176,10 +175,10 @@ namespace LANVINIA {
 
             data = $"%7B%22creatorId%22%3A%22{CurrUser.LiveUserUid}%22%7D";
             applydata = System.Web.HttpUtility.UrlDecode(data, System.Text.Encoding.GetEncoding("UTF-8"));
-            goingsign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
+            sign = LANVINIA.Safe.MD5.GetMD5Hash(string.Format("{0}&{1}&{2}&{3}", _m_h5_Key, get_t, appkey, applydata));
 
             httpItem.URL = "https://h5api.m.taobao.com/h5/mtop.mediaplatform.live.livedetail/2.0/?jsv=2.4.0&appKey=" + appkey + "&t=" + get_t + 
-                "&sign=" + goingsign + "&AntiCreep=true&api=mtop.mediaplatform.live.livedetail&v=2.0&type=jsonp&dataType=jsonp&timeout=20000&callback=mtopjsonp3&data=" + data;
+                "&sign=" + sign + "&AntiCreep=true&api=mtop.mediaplatform.live.livedetail&v=2.0&type=jsonp&dataType=jsonp&timeout=20000&callback=mtopjsonp3&data=" + data;
 
             httpItem.Cookie = HttpHelper.CookieCollectionToStrCookie();
             hr = HttpHelper.GetHtml(httpItem);
@@ -276,7 +275,7 @@ namespace LANVINIA {
                     Method = "get",
                     Cookie = HttpHelper.CookieCollectionToStrCookie()
                 };
-                var hr = HttpHelper.GetHtml(httpItem);
+                HttpHelper.GetHtml(httpItem);
                 var _m_h5_tk = HttpHelper.GetCookieValueFromKey("_m_h5_tk");
                 if (!string.IsNullOrEmpty(_m_h5_tk)) {
                     int idx = _m_h5_tk.IndexOf('_');

@@ -44,8 +44,8 @@ namespace LANVINIA {
                 Cookie = HttpHelper.CookieCollectionToStrCookie()
             };
 
-            var one_md5 = $"{_m_h5_tk}&{timestamp}&{apply_key}&{HttpUtility.UrlDecode(data, Encoding.GetEncoding("UTF-8"))}";
-            var applySign = LANVINIA.Safe.MD5.GetMD5Hash(one_md5);
+            var signText = $"{_m_h5_tk}&{timestamp}&{apply_key}&{HttpUtility.UrlDecode(data, Encoding.GetEncoding("UTF-8"))}";
+            var applySign = LANVINIA.Safe.MD5.GetMD5Hash(signText);
 
             httpItem.URL = "https://h5api.m.taobao.com/h5/mtop.mediaplatform.video.livedetail.itemlist.withpagination/2.0/?jsv=2.4.11&appKey=" + apply_key + "&t=" + timestamp +
                 "&sign=" + applySign + "&api=mtop.mediaplatform.video.livedetail.itemlist.withpagination&v=2.0&type=jsonp&dataType=jsonp&callback=mtopjsonp1&data=" + data;
@@ -61,10 +61,10 @@ namespace LANVINIA {
             }
             Thread.Sleep(10);
 
-            string jor1 = hr.Html.FormatJson();
+            string json = hr.Html.FormatJson();
             SellerGoods sg = null;
             try {
-                 sg = JsonConvert.DeserializeObject<SellerGoods>(jor1);
+                 sg = JsonConvert.DeserializeObject<SellerGoods>(json);
 
 
             } catch (Exception e) {
@@ -89,75 +89,74 @@ namespace LANVINIA {
                 return TBHR_Items.ListGoodsListNull;
             }
 
-            List<GoodsList2200> jk = sg.data.itemList;
-            int iminte = 0;
-            foreach (var pj in jk) {
+            List<GoodsList2200> itemList = sg.data.itemList;
+            int index = 0;
+            foreach (var row in itemList) {
 
-                if (pj.goodsList == null) continue;
+                if (row.goodsList == null) continue;
 
-                if (pj.goodsList.Count > 0) {
+                if (row.goodsList.Count > 0) {
 
-                    Goods key = pj.goodsList[0];
+                    Goods goods = row.goodsList[0];
 
                     // call event
-                    EventDownLoadItems?.Invoke(iminte++);
+                    EventDownLoadItems?.Invoke(index++);
                     Thread.Sleep(10);                        
 
-                    GoodsList2200 klo = pj;
-                    klo.createTime = key.createTime;
-                    klo.duplicate = key.duplicate;
-                    klo.extendVal = key.extendVal;
-                    klo.favored = key.favored;
-                    klo.groupNum = key.groupNum;
-                    klo.hasDiscount = key.hasDiscount;
-                    klo.itemH5TaokeUrl = key.itemH5TaokeUrl;
-                    klo.itemId = key.itemId;
-                    klo.itemName = key.itemName;
-                    klo.itemPic = key.itemPic;
-                    klo.itemPrice = key.itemPrice;
-                    klo.itemUrl = key.itemUrl;
+                    row.createTime = goods.createTime;
+                    row.duplicate = goods.duplicate;
+                    row.extendVal = goods.extendVal;
+                    row.favored = goods.favored;
+                    row.groupNum = goods.groupNum;
+                    row.hasDiscount = goods.hasDiscount;
+                    row.itemH5TaokeUrl = goods.itemH5TaokeUrl;
+                    row.itemId = goods.itemId;
+                    row.itemName = goods.itemName;
+                    row.itemPic = goods.itemPic;
+                    row.itemPrice = goods.itemPrice;
+                    row.itemUrl = goods.itemUrl;
 
                     if (!Directory.Exists("Pic\\")) {
                         Directory.CreateDirectory("Pic\\");
                     }
 
-                    string picUrl = klo.itemPic;
+                    string picUrl = row.itemPic;
                     int ind = picUrl.LastIndexOf('/');
                     if (ind > 0) picUrl = picUrl.Substring(ind + 1);
-                    String key246 = "Pic\\eltenia_" + klo.itemId + "_" + picUrl;
+                    String path = "Pic\\eltenia_" + row.itemId + "_" + picUrl;
                     try {
-                        if (!System.IO.File.Exists(key246)) HttpDown.DownLoadFileToLocalFile(klo.itemPic + "_80x80", key246);
-                        klo.Pic = Image.FromFile(key246);
-                        if (klo.Pic == null) {
+                        if (!System.IO.File.Exists(path)) HttpDown.DownLoadFileToLocalFile(row.itemPic + "_80x80", path);
+                        row.Pic = Image.FromFile(path);
+                        if (row.Pic == null) {
                             throw new Exception("");
                         }
                     }
                     catch (Exception e) {
-                        Loger.Instance.Error("无法载入图片: " + key246, e);
-                        klo.Pic = HttpDown.DownloadImageToStream(klo.itemPic + "_80x80");
+                        Loger.Instance.Error("无法载入图片: " + path, e);
+                        row.Pic = HttpDown.DownloadImageToStream(row.itemPic + "_80x80");
                     }
 
                     if (!Directory.Exists("Data\\")) Directory.CreateDirectory("Data\\");
-                    key246 = "Data\\config.ini";
-                    if (!System.IO.File.Exists(key246)) System.IO.File.Create(key246).Close();
+                    path = "Data\\config.ini";
+                    if (!System.IO.File.Exists(path)) System.IO.File.Create(path).Close();
 
-                    klo.CouponType = Ini.INIGetStringValue(key246, key.itemId, "券类型", "");
-                    klo.CouponPrice = Ini.INIGetStringValue(key246, key.itemId, "券额", "");
+                    row.CouponType = Ini.INIGetStringValue(path, goods.itemId, "券类型", "");
+                    row.CouponPrice = Ini.INIGetStringValue(path, goods.itemId, "券额", "");
 
-                    string veie = Ini.INIGetStringValue(key246, key.itemId, "券信息", "");
-                    veie = veie.Replace('-', '\r').Replace('_', '\n');
-                    klo.CouponInfo = veie;
+                    string couponInfo = Ini.INIGetStringValue(path, goods.itemId, "券信息", "");
+                    couponInfo = couponInfo.Replace('-', '\r').Replace('_', '\n');
+                    row.CouponInfo = couponInfo;
 
-                    klo.CouponInfoLink = Ini.INIGetStringValue(key246, key.itemId, "地址", "");
-                    klo.notice = Ini.INIGetStringValue(key246, key.itemId, "公告", "");
+                    row.CouponInfoLink = Ini.INIGetStringValue(path, goods.itemId, "地址", "");
+                    row.notice = Ini.INIGetStringValue(path, goods.itemId, "公告", "");
 
                     string couponID, CouponSellerID;
-                    if (PushCoupons.ValidateCoupon(klo.CouponInfoLink, out couponID, out CouponSellerID)) {
-                        klo.CouponSellerID = CouponSellerID;
-                        klo.CouponID = couponID;
+                    if (PushCoupons.ValidateCoupon(row.CouponInfoLink, out couponID, out CouponSellerID)) {
+                        row.CouponSellerID = CouponSellerID;
+                        row.CouponID = couponID;
                     }
 
-                    keys.Add(klo);
+                    keys.Add(row);
                 }
             }
 

@@ -112,7 +112,7 @@ namespace LANVINIA
         /// </summary>
         public bool Run(ulong liveID, PictureBox pictureBox1, string userName, out string msg)
         {
-            string ONBNAME = "";
+            string shopName = "";
             msg = "推送成功";
             if (string.IsNullOrEmpty(userName))
             {
@@ -121,38 +121,38 @@ namespace LANVINIA
             }
             else
             {
-                ONBNAME = userName;
+                shopName = userName;
             }
 
-            HttpItem Ht = new HttpItem
+            HttpItem httpItem = new HttpItem
             {
-                URL = "https://liveplatform.taobao.com/video/component/getUserInfo.do?shopName=" + HttpUtility.UrlEncode(ONBNAME) + "&_input_charset=utf-8",
+                URL = "https://liveplatform.taobao.com/video/component/getUserInfo.do?shopName=" + HttpUtility.UrlEncode(shopName) + "&_input_charset=utf-8",
                 Method = "get",// method
-                PostDataType = DotnetSpider.Core.HttpHelpers.PostDataType.String,
+                PostDataType = PostDataType.String,
                 Cookie = HttpHelper.CookieCollectionToStrCookie(),
             };
 
             // The reply is used without a null check; a failed request ends in the catch below as
             // "推送失败.".
-            HttpResult Rt = HttpHelper.GetHtml(Ht);
+            HttpResult httpResult = HttpHelper.GetHtml(httpItem);
 
-            ShopDOheader ns = null;
+            ShopDOheader shop = null;
             try
             {
-                ns = JsonConvert.DeserializeObject<ShopDOheader>(Rt.Html);
-                if (ns == null)
+                shop = JsonConvert.DeserializeObject<ShopDOheader>(httpResult.Html);
+                if (shop == null)
                 {
                     msg = "没有找到这个用户名1";
                     return false;
                 }
                 // The follow card needs the shop's userId, so a shop with none cannot be pushed.
-                if (string.IsNullOrEmpty(ns.shopDO.userId))
+                if (string.IsNullOrEmpty(shop.shopDO.userId))
                 {
                     msg = "没有找到这个用户名2";
                     return false;
                 }
-                if (ns.shopDO.pictureUrl != null)
-                    pictureBox1.Image = HttpDown.DownloadImageToStream(ns.shopDO.pictureUrl + "_32x32");
+                if (shop.shopDO.pictureUrl != null)
+                    pictureBox1.Image = HttpDown.DownloadImageToStream(shop.shopDO.pictureUrl + "_32x32");
             }
             catch (Exception ex)
             {
@@ -161,24 +161,24 @@ namespace LANVINIA
                 return false;
             }
 
-            Ht = new HttpItem
+            httpItem = new HttpItem
             {
                 URL = "https://liveplatform.taobao.com/ajax/video/material/addMaterial.do",
                 Method = "post",// method
                 ContentType = "application/x-www-form-urlencoded",//ContentType
 
                 Referer = "https://liveplatform.taobao.com/live/liveDetail.htm?id=" + liveID,
-                PostDataType = DotnetSpider.Core.HttpHelpers.PostDataType.String,
+                PostDataType = PostDataType.String,
                 Cookie = HttpHelper.CookieCollectionToStrCookie(),
             };
             string _tb_token_ = HttpHelper.GetCookieValueFromKey("_tb_token_");
 
-            PushFllowPost pfp = new PushFllowPost(liveID, ns.shopDO.userId);
+            PushFllowPost post = new PushFllowPost(liveID, shop.shopDO.userId);
 
-            string s = null;
+            string json = null;
             try
             {
-                s = JsonConvert.SerializeObject(pfp);
+                json = JsonConvert.SerializeObject(post);
             }
             catch (Exception ex)
             {
@@ -189,33 +189,33 @@ namespace LANVINIA
 
             // The JSON is sent without URL encoding, so characters like "&" in it would break the
             // form.
-            Ht.Postdata = "_tb_token_=" + _tb_token_ + "&skipTitleValidate=false&data=" + s + "&_input_charset=utf-8";
+            httpItem.Postdata = "_tb_token_=" + _tb_token_ + "&skipTitleValidate=false&data=" + json + "&_input_charset=utf-8";
 
-            Rt = HttpHelper.GetHtml(Ht);
+            httpResult = HttpHelper.GetHtml(httpItem);
 
-            PushFllowJsonResult nspjr = null;
+            PushFllowJsonResult addResult = null;
             try
             {
                 // The name is encoded twice because the draft below is double-encoded.
-                ONBNAME = HttpUtility.UrlEncode(ONBNAME, Encoding.UTF8);
-                ONBNAME = HttpUtility.UrlEncode(ONBNAME, Encoding.UTF8);
+                shopName = HttpUtility.UrlEncode(shopName, Encoding.UTF8);
+                shopName = HttpUtility.UrlEncode(shopName, Encoding.UTF8);
 
-                nspjr = JsonConvert.DeserializeObject<PushFllowJsonResult>(Rt.Html);
+                addResult = JsonConvert.DeserializeObject<PushFllowJsonResult>(httpResult.Html);
 
 
                 // The material name from the add step is needed here, so this must run after the
                 // add reply is read.
-                Ht.Postdata = "_input_charset=utf-8&_tb_token_=" + _tb_token_ + "&draft=%257B%2522parentId%2522%253A%2522" + liveID + "%2522%252C%2522feedId%2522%253A%2522%2522%252C%2522feedType%2522%253A%2522706%2522%252C%2522interactiveName%2522%253A%2522" + HttpUtility.UrlEncode(HttpUtility.UrlEncode(nspjr.content.material.name, Encoding.UTF8), Encoding.UTF8) +
-                    "%2522%252C%2522title%2522%253A%2522" + ONBNAME + "%2522%252C%2522name%2522%253A%2522%25E5%2585%25B3%25E6%25B3%25A8%25E5%25B0%258F%25E5%258D%25A1%2522%257D&conditions=null";
-                Ht.URL = "https://liveplatform.taobao.com/live/action.do?api=publish_content_feed";
-                Rt = HttpHelper.GetHtml(Ht);
+                httpItem.Postdata = "_input_charset=utf-8&_tb_token_=" + _tb_token_ + "&draft=%257B%2522parentId%2522%253A%2522" + liveID + "%2522%252C%2522feedId%2522%253A%2522%2522%252C%2522feedType%2522%253A%2522706%2522%252C%2522interactiveName%2522%253A%2522" + HttpUtility.UrlEncode(HttpUtility.UrlEncode(addResult.content.material.name, Encoding.UTF8), Encoding.UTF8) +
+                    "%2522%252C%2522title%2522%253A%2522" + shopName + "%2522%252C%2522name%2522%253A%2522%25E5%2585%25B3%25E6%25B3%25A8%25E5%25B0%258F%25E5%258D%25A1%2522%257D&conditions=null";
+                httpItem.URL = "https://liveplatform.taobao.com/live/action.do?api=publish_content_feed";
+                httpResult = HttpHelper.GetHtml(httpItem);
 
-                string lj = Rt.Html;
+                string publishReply = httpResult.Html;
                 // Line breaks are removed before parsing the publish reply.
-                lj = lj.Replace("\r\n", "");
+                publishReply = publishReply.Replace("\r\n", "");
                 try
                 {
-                    var pr = JsonConvert.DeserializeObject<PushResult>(lj);
+                    var pr = JsonConvert.DeserializeObject<PushResult>(publishReply);
 
                     if (!pr.success)
                     {
