@@ -57,21 +57,21 @@ namespace LANVINIA
                     if (obj.success != "true") {
                         errormsg = "Error - user " + currUser.LiveUserUid + " get JsonLiveList error.\r\njson-" + json + "\r\nstack-" + CusStackTrace.GetStackTraceModelName();
                         Loger.Instance.Error(errormsg, null);
-                        DialogResult dr1 = MessageBox.Show("直播间列表获取失败1\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("直播间列表获取失败1\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return null;
                     }
 
                     if (obj.model == null) {
                         errormsg = "Error - user " + currUser.LiveUserUid + " get JsonLiveList error.\r\njson-" + json + "\r\nstack-" + CusStackTrace.GetStackTraceModelName();
                         Loger.Instance.Error(errormsg, null);
-                        DialogResult dr1 = MessageBox.Show("直播间列表获取失败2\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("直播间列表获取失败2\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return null;
                     }
 
                     if (obj.model.data == null) {
                         errormsg = "Error - user " + currUser.LiveUserUid + " get JsonLiveList error.\r\njson-" + json + "\r\nstack-" + CusStackTrace.GetStackTraceModelName();
                         Loger.Instance.Error(errormsg, null);
-                        DialogResult dr1 = MessageBox.Show("直播间列表获取失败3\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("直播间列表获取失败3\r\n错误原因如下:\r\n" + obj.msgInfo, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return null;
                     }
 
@@ -83,13 +83,13 @@ namespace LANVINIA
                 } catch (Exception e) {
                     errormsg = "Catch - user " + currUser.LiveUserUid + " deserialize JsonLiveList error.\r\njson-" + json + "\r\nstack-" + CusStackTrace.GetStackTraceModelName();
                     Loger.Instance.Error(errormsg, e);
-                    DialogResult dr1 = MessageBox.Show("直播间列表获取失败, 详细原因已记录到日志.\r\n点确认按钮将联系客服", "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("直播间列表获取失败, 详细原因已记录到日志.\r\n点确认按钮将联系客服", "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             else {
                 errormsg = "Error - user " + currUser.LiveUserUid + " get JsonLiveList error.\r\nhtml-" + hr.Html+"\r\nstack-"+ CusStackTrace.GetStackTraceModelName();
                 Loger.Instance.Error(errormsg, null);
-                DialogResult dr1 = MessageBox.Show("直播间列表获取失败, 详细原因已记录到日志.\r\n点确认按钮将联系客服", "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("直播间列表获取失败, 详细原因已记录到日志.\r\n点确认按钮将联系客服", "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             return null;
         }

@@ -242,7 +242,7 @@ namespace LANVINIA
                 Cookie = HttpHelper.CookieCollectionToStrCookie(),
                 Referer = "https://duomeiti.taobao.com/ajax/video/material/addMaterial.do",
                 ContentType = "application/x-www-form-urlencoded",
-                PostDataType = DotnetSpider.Core.HttpHelpers.PostDataType.String,
+                PostDataType = PostDataType.String,
             };
             string _tb_token_ = HttpHelper.GetCookieValueFromKey("_tb_token_");
             // The uuid and supplierId come straight from the coupon link; supplierId is sent
@@ -257,7 +257,7 @@ namespace LANVINIA
             {
                 if (DialogResult.OK == MessageBox.Show("帐号已离线, 请重新登录."))
                 {
-                    System.Windows.Forms.Application.Exit();
+                    Application.Exit();
                     return "帐号离线";
                 }
                 return "帐号离线";
@@ -327,7 +327,7 @@ namespace LANVINIA
 
                 Emergency.AddData(itdata);
 
-                var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                var pushItem = new SendPushItemsInfo()
                 {
                     liveId = currliveid + "",
                     num_iid = itdata.num_iid,
@@ -336,7 +336,7 @@ namespace LANVINIA
                     func_Name = "SendSaveAllItems"
                 };
 
-                Emergency.AddData(_s2);
+                Emergency.AddData(pushItem);
                 return false;
             }
             string activity_id = null;
@@ -354,7 +354,7 @@ namespace LANVINIA
 
                 Emergency.AddData(itdata);
 
-                var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                var pushItem = new SendPushItemsInfo()
                 {
                     liveId = currliveid + "",
                     num_iid = itdata.num_iid,
@@ -363,7 +363,7 @@ namespace LANVINIA
                     func_Name = "SendSaveAllItems"
                 };
 
-                Emergency.AddData(_s2);
+                Emergency.AddData(pushItem);
 
                 return false;
             }
@@ -394,7 +394,7 @@ namespace LANVINIA
                     itdata.seller_id = seller_id;
                     itdata.func_Name = "ListAllCoupons";
                     Emergency.AddData(itdata);
-                    var sendlist = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                    var pushItem = new SendPushItemsInfo()
                     {
                         liveId = currliveid + "",
                         num_iid = itdata.num_iid,
@@ -406,7 +406,7 @@ namespace LANVINIA
                         zb_id = CookieManager.Instance.CurrUser.LiveUserUid,
                         func_Name = "SendSaveAllItems"
                     };
-                    Emergency.AddData(sendlist);
+                    Emergency.AddData(pushItem);
                 }
                 else
                     gl.CouponInfo = "失败: 券检查失败, 请手动检查";
@@ -429,7 +429,7 @@ namespace LANVINIA
                     };
                     Emergency.AddData(itdata);
 
-                    var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                    var pushItem = new SendPushItemsInfo()
                     {
                         liveId = currliveid + "",
                         num_iid = itdata.num_iid,
@@ -438,7 +438,7 @@ namespace LANVINIA
                         func_Name = "SendSaveAllItems"
                     };
 
-                    Emergency.AddData(_s2);
+                    Emergency.AddData(pushItem);
                     return false;
                 }
 
@@ -457,7 +457,7 @@ namespace LANVINIA
                     };
                     Emergency.AddData(itdata);
 
-                    var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                    var pushItem = new SendPushItemsInfo()
                     {
                         liveId = currliveid + "",
                         num_iid = itdata.num_iid,
@@ -465,7 +465,7 @@ namespace LANVINIA
                         zb_id = CookieManager.Instance.CurrUser.LiveUserUid,
                         func_Name = "SendSaveAllItems"
                     };
-                    Emergency.AddData(_s2);
+                    Emergency.AddData(pushItem);
                     return false;
                 }
 
@@ -482,7 +482,7 @@ namespace LANVINIA
 
                     Emergency.AddData(itdata);
 
-                    var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                    var pushItem = new SendPushItemsInfo()
                     {
                         liveId = currliveid + "",
                         num_iid = itdata.num_iid,
@@ -490,7 +490,7 @@ namespace LANVINIA
                         zb_id = CookieManager.Instance.CurrUser.LiveUserUid,
                         func_Name = "SendSaveAllItems"
                     };
-                    Emergency.AddData(_s2);
+                    Emergency.AddData(pushItem);
                     return false;
                 }
 
@@ -512,7 +512,7 @@ namespace LANVINIA
 
                     Emergency.AddData(itdata);
 
-                    var _s2 = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                    var pushItem = new SendPushItemsInfo()
                     {
                         liveId = currliveid + "",
                         num_iid = itdata.num_iid,
@@ -520,7 +520,7 @@ namespace LANVINIA
                         zb_id = CookieManager.Instance.CurrUser.LiveUserUid,
                         func_Name = "SendSaveAllItems"
                     };
-                    Emergency.AddData(_s2);
+                    Emergency.AddData(pushItem);
 
                     return false;
                 }
@@ -563,18 +563,18 @@ namespace LANVINIA
                 itdata.func_Name = "ListAllCoupons";
                 Emergency.AddData(itdata);
 
-                var _s = new LANVINIA.ElteniaLink.SendPushItemsInfo()
+                var pushItem = new SendPushItemsInfo()
                 {
                     liveId = currliveid + "",
                     num_iid = itdata.num_iid,
                     picture = gl.itemH5TaokeUrl,
                     price = gl.itemPrice,
-                    seller_id = (gl.CouponSellerID),
-                    coupons_id = (gl.BAC.coupons_id),
-                    coupons_price = (gl.BAC.coupons_price),
-                    coupons_time = (gl.BAC.coupons_time),
-                    coupons_tj = (gl.BAC.coupons_tj),
-                    coupons_url = (gl.BAC.coupons_url),
+                    seller_id = gl.CouponSellerID,
+                    coupons_id = gl.BAC.coupons_id,
+                    coupons_price = gl.BAC.coupons_price,
+                    coupons_time = gl.BAC.coupons_time,
+                    coupons_tj = gl.BAC.coupons_tj,
+                    coupons_url = gl.BAC.coupons_url,
                     gonggao = gl.notice,
                     shopName = gl.SellerUser,
                     zb_id = CookieManager.Instance.CurrUser.LiveUserUid,
@@ -584,7 +584,7 @@ namespace LANVINIA
                     func_Name = "SendSaveAllItems"
                 };
 
-                Emergency.AddData(_s);
+                Emergency.AddData(pushItem);
                 }
             }
             catch (Exception ex)

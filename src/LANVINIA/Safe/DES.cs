@@ -9,15 +9,14 @@ namespace LANVINIA.Safe
         public static string Encode(string source, string _DESKey)
         {
             // 字符串加密
-            StringBuilder tmp = new StringBuilder();
             using (DESCryptoServiceProvider provider = new DESCryptoServiceProvider())
             {
                 byte[] bytekey = System.Text.ASCIIEncoding.ASCII.GetBytes(_DESKey);
-                byte[] byteviv = System.Text.ASCIIEncoding.ASCII.GetBytes(_DESKey);
+                byte[] byteiv = System.Text.ASCIIEncoding.ASCII.GetBytes(_DESKey);
                 byte[] byteTemp = System.Text.UTF8Encoding.UTF8.GetBytes(source);
                 provider.Mode = CipherMode.CBC;
                 provider.Key = bytekey;
-                provider.IV = byteviv;
+                provider.IV = byteiv;
                 string buff = "";
                 using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
                 {
